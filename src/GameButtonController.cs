@@ -310,7 +310,7 @@ public class GameButtonController : MonoBehaviour
                 OnActionMovePlayer(true);
             }
         }
-        else
+        else if (horizontalmov < 0)
         {
             if (OnActionMovePlayer != null)
             {
@@ -931,7 +931,7 @@ public class GameButtonController : MonoBehaviour
     {
         if (no == 5)
         {
-            if (totalCoins > 300)
+            if (totalCoins >= 300)
             {
                 totalCoins = totalCoins - 300;
                 noOfMagnet = noOfMagnet + 5;
@@ -940,7 +940,7 @@ public class GameButtonController : MonoBehaviour
         }
         else if (no == 10)
         {
-            if (totalCoins > 500)
+            if (totalCoins >= 500)
             {
                 totalCoins = totalCoins - 500;
                 noOfMagnet = noOfMagnet + 10;
@@ -954,7 +954,7 @@ public class GameButtonController : MonoBehaviour
     {
         if (no == 5)
         {
-            if (totalCoins > 500)
+            if (totalCoins >= 500)
             {
                 totalCoins = totalCoins - 500;
                 noOfPowerUp = noOfPowerUp + 5;
@@ -963,7 +963,7 @@ public class GameButtonController : MonoBehaviour
         }
         else if (no == 10)
         {
-            if (totalCoins > 800)
+            if (totalCoins >= 800)
             {
                 totalCoins = totalCoins - 800;
                 noOfPowerUp = noOfPowerUp + 10;

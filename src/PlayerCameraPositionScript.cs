@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class PlayerCameraPositionScript : MonoBehaviour
+{
+    public Vector3 initialcameraPosition, initialAngle;
+    public Vector3 finalCameraPosition, finalAngle;
+}
