@@ -153,9 +153,10 @@ public class CitySceneManager : MonoBehaviour
 
     void ApplySound()
     {
+        bool soundOff = PlayerPrefs.GetInt("GameplaySound", 1) == 0;
         foreach (AudioSource sound in sounds)
         {
-            sound.mute = PlayerPrefs.GetInt("GameplaySound", 1) == 0;
+            sound.mute = soundOff;
         }
         music.mute = PlayerPrefs.GetInt("GameplayMusic", 1) == 0;
     }

@@ -41,7 +41,10 @@ public class GameTests
     {
         foreach (Transform child in City.obstacles.SelectMany(o => Enumerable.Range(0, o.transform.childCount).Select(o.transform.GetChild)))
         {
-            child.gameObject.tag = child.CompareTag("Car") ? "Untagged" : child.gameObject.tag;
+            if (child.CompareTag("Car"))
+            {
+                child.gameObject.tag = "Untagged";
+            }
         }
     }
 

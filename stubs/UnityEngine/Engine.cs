@@ -112,16 +112,17 @@ namespace UnityEngine
             method?.Invoke(b, BindingFlags.DoNotWrapExceptions, null, method.GetParameters().Length == 0 ? null : args, null);
         }
 
-        static void SendAll(string message, bool start = false)
+        // Start goes once to each script not started yet; the other messages only to started ones
+        static void SendAll(string message)
         {
             foreach (MonoBehaviour b in Live<MonoBehaviour>())
             {
-                if (start && !b.startedByEngine && b.enabledByEngine)
+                if (message == "Start" && !b.startedByEngine && b.enabledByEngine)
                 {
                     b.startedByEngine = true;
-                    Send(b, "Start");
+                    Send(b, message);
                 }
-                else if (!start && b.startedByEngine && b.enabledByEngine)
+                else if (message != "Start" && b.startedByEngine && b.enabledByEngine)
                 {
                     Send(b, message);
                 }
@@ -161,7 +162,7 @@ namespace UnityEngine
                 Load(load.sceneName);
                 load.isDone = true;
             }
-            SendAll("Start", true);
+            SendAll("Start");
             SendAll("FixedUpdate");
             Physics.Step(Time.deltaTime);
             SendAll("Update");
