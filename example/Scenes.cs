@@ -56,7 +56,7 @@ public static class Scenes
         CameraFollowScript follow = Make("Camera").AddComponent<CameraFollowScript>();
         BendController bend = Make("Bend").AddComponent<BendController>();
         bend.CurveOrigin = follow.transform;
-        typeof(BendController).GetField("x", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(bend, -5f);
+        typeof(BendController).GetField("x", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(bend, -5.5f);
         Make("Ads", tag: Names.AdsManager).AddComponent<GoogleAdsManager>();
         Make("Store").AddComponent<IAPManagerScript>();
         CitySceneManager manager = Make("CitySceneManager").AddComponent<CitySceneManager>();

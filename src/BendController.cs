@@ -60,7 +60,7 @@ public class BendController : MonoBehaviour
             {
                 x -= 1f * Time.deltaTime;
             }
-            if (Mathf.Floor(Mathf.Abs(x)) == maxXBend)
+            if (Mathf.Abs(x) >= maxXBend)
             {
                 changeBend = false;
                 StartCoroutine(StartChanging());

@@ -50,7 +50,8 @@ public class CarController : MonoBehaviour
 
 		if (shifting)
 		{
-			if (Mathf.Abs(transform.position.x) >= Mathf.Abs( finalPosition))
+			// the target lane is reached or passed in the direction of the shift
+			if ((transform.position.x - finalPosition) * (finalPosition - initialposition) >= 0)
 			{
 				balanceCar();
 			}

@@ -713,6 +713,7 @@ public class GameButtonController : MonoBehaviour
         else
         {
             soundOff.isOn = true;
+            soundInit = false;
         }
 
         if (sound == 1)
@@ -723,6 +724,7 @@ public class GameButtonController : MonoBehaviour
         else
         {
             musicoff.isOn = true;
+            musicInit = false;
         }
         buttomTap.Play();
     }
@@ -792,7 +794,11 @@ public class GameButtonController : MonoBehaviour
    IEnumerator StopTime()
     {
         yield return new WaitForSeconds(.5f);
-        Time.timeScale = 0;
+        // a replay or menu already chosen needs time running for its fade
+        if (fadeToBlack == false)
+        {
+            Time.timeScale = 0;
+        }
         adsManager.ShowInterstitial();
     }
 
@@ -863,6 +869,7 @@ public class GameButtonController : MonoBehaviour
 
     public void gotAdsCoins(int coins)
     {
+        showVideoAds = false;
         BuyCarVideo.SetActive(false);
         Loading.SetActive(false);
         if (OnActionCarBought != null)

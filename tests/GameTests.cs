@@ -164,6 +164,16 @@ public class GameTests
     }
 
     [Fact]
+    public void CarOneIsUnlockedByAVideoAlreadyLoadedWithNoErrorAfter()
+    {
+        Open();
+        Object.FindObjectOfType<GoogleAdsManager>().LoadVideoForTest();
+        Play("MoveRight", "tapedOnScreen", "buyCar", "wait 5", "tapedOnScreen");
+        Assert.False(Ui.GeneralNotification.activeSelf);
+        Assert.True(Ui.GamePlay.activeSelf);
+    }
+
+    [Fact]
     public void LanesChangeBySwipesAndButtonsButNotVerticallyOrPastTheEdge()
     {
         Open();
@@ -193,6 +203,15 @@ public class GameTests
         Play("wait 0.4");
         Assert.Equal(550, City.obstacles[0].transform.position.z);
         Assert.Equal(0, City.obstacles[0].GetComponent<Rigidbody>().velocity.z);
+    }
+
+    [Fact]
+    public void BendSwingsToItsOtherSideAndStopsThere()
+    {
+        Open();
+        NoCrashes();
+        Play("tapedOnScreen", "wait 40");
+        Assert.InRange(Shader.GetGlobalVector("_BendAmount").x, -5.6f, 5.6f);
     }
 
     [Fact]
@@ -299,6 +318,16 @@ public class GameTests
     }
 
     [Fact]
+    public void ReplayRightAfterTheCrashStillFadesToANewRun()
+    {
+        Open();
+        Play("tapedOnScreen", "wait 5.1");
+        Assert.True(Ui.GameOverScreen.activeSelf);
+        Play("ReplayScene", "wait 3");
+        Assert.True(Ui.GamePlay.activeSelf);
+    }
+
+    [Fact]
     public void MainMenuFadesToTheIntroScene()
     {
         Open();
@@ -320,6 +349,8 @@ public class GameTests
         Play("optionSelected");
         Assert.True(Ui.soundOff.isOn && Ui.musicoff.isOn);
         Assert.Equal(0, PlayerPrefs.GetInt("GameplaySound", 1));
+        Play("settingsBack", "optionSelected", "toggle sound");
+        Assert.False(Ui.buttomTap.mute);
     }
 
     [Fact]
@@ -360,6 +391,9 @@ public class GameTests
         Play("axis Vertical 1", "wait 5");
         Assert.InRange(car.axleInfos[0].rightWheel.steerAngle, -1, 0);
         Assert.Equal(new[] { 0f, 1000f }, car.axleInfos.Select(a => a.leftWheel.motorTorque));
+        car.transform.position = new Vector3(-car.laneWidth, 0, 0);
+        Play("wait 0.1", "key right", "wait 0.1");
+        Assert.InRange(car.axleInfos[0].leftWheel.steerAngle, 25, 30);
     }
 
     [Fact]
