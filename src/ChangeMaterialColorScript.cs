@@ -4,7 +4,7 @@ public class ChangeMaterialColorScript : MonoBehaviour
 {
     // Start is called before the first frame update
     public int materialnumber;
-    Material[] alcarlMat;
+    Material[] carMaterials;
     
 
     private void OnEnable()
@@ -32,7 +32,7 @@ public class ChangeMaterialColorScript : MonoBehaviour
     void Start()
     {
 
-       alcarlMat = GetComponent<Renderer>().materials;
+       carMaterials = GetComponent<Renderer>().materials;
         
     }
 
@@ -48,7 +48,7 @@ public class ChangeMaterialColorScript : MonoBehaviour
         {
         if (transform.root.position.z == 0)
             {
-                alcarlMat[materialnumber].color = carColor;
+                carMaterials[materialnumber].color = carColor;
             }
         }
     }
@@ -59,7 +59,7 @@ public class ChangeMaterialColorScript : MonoBehaviour
         {
             if (transform.root.position.z==0)
             {
-                Color32 carColor = (Color32)alcarlMat[materialnumber].color;
+                Color32 carColor = carMaterials[materialnumber].color;
                 PlayerPrefs.SetFloat("r", carColor.r);
                 PlayerPrefs.SetFloat("g", carColor.g);
                 PlayerPrefs.SetFloat("b", carColor.b);
