@@ -6,14 +6,12 @@ public class CameraFollowScript : MonoBehaviour
     private PlayerCameraPositionScript position;
     public GameObject player;
 
-    float zflag;
+    float zOffset;
     float xPosition;
     float yPosition;
-    float finalZFlag;
-    float finalYFlag;
-    float finalXFlag;
-
-    Vector3 flag;
+    float finalZOffset;
+    float finalYOffset;
+    float finalXOffset;
 
     bool panCamera;
     private float _timeStartedLerping;
@@ -47,13 +45,11 @@ public class CameraFollowScript : MonoBehaviour
     void Start()
     {
         position = player.GetComponent<PlayerCameraPositionScript>();
-        flag = position.initialcameraPosition;
-
-        this.transform.position = player.transform.position - flag;
+        this.transform.position = player.transform.position - position.initialcameraPosition;
 
         xPosition = this.transform.position.x;
         yPosition = this.transform.position.y;
-        zflag = position.initialcameraPosition.z;
+        zOffset = position.initialcameraPosition.z;
 
         this.transform.eulerAngles = position.initialAngle;
 
@@ -101,7 +97,7 @@ public class CameraFollowScript : MonoBehaviour
             {
                 xPosition = 0;
                 yPosition = player.transform.position.y - position.finalCameraPosition.y;
-                zflag = position.finalCameraPosition.z;
+                zOffset = position.finalCameraPosition.z;
                 this.transform.eulerAngles = position.finalAngle;
                 followPlayer();
                 panCamera = false;
@@ -151,7 +147,7 @@ public class CameraFollowScript : MonoBehaviour
 
     void followPlayer()
     {
-        this.transform.position = new Vector3(xPosition, yPosition, player.transform.position.z - zflag);
+        this.transform.position = new Vector3(xPosition, yPosition, player.transform.position.z - zOffset);
     }
 
     public void moveCamera(bool toRight)
