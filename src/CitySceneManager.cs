@@ -26,21 +26,21 @@ public class CitySceneManager : MonoBehaviour
 
     private void OnEnable()
     {
-        GameButtonController.OnActionStartGamePlay += TapedOnScreen;
+        GameButtonController.OnActionStartGamePlay += TappedOnScreen;
         GameButtonController.OnActionMovePlayer += ChooseCar;
         GameButtonController.OnActionCarBought += CarBought;
-        GameButtonController.OnActionToggelSound += ToggelSound;
-        GameButtonController.OnActionToggelMusic += ToggelMusic;
+        GameButtonController.OnActionToggelSound += ToggleSound;
+        GameButtonController.OnActionToggelMusic += ToggleMusic;
         BlockDetectionScript.OnActionSpawnBlock += SpawnBlock;
     }
 
     private void OnDisable()
     {
-        GameButtonController.OnActionStartGamePlay -= TapedOnScreen;
+        GameButtonController.OnActionStartGamePlay -= TappedOnScreen;
         GameButtonController.OnActionMovePlayer -= ChooseCar;
         GameButtonController.OnActionCarBought -= CarBought;
-        GameButtonController.OnActionToggelSound -= ToggelSound;
-        GameButtonController.OnActionToggelMusic -= ToggelMusic;
+        GameButtonController.OnActionToggelSound -= ToggleSound;
+        GameButtonController.OnActionToggelMusic -= ToggleMusic;
         BlockDetectionScript.OnActionSpawnBlock -= SpawnBlock;
     }
 
@@ -88,7 +88,7 @@ public class CitySceneManager : MonoBehaviour
         ShowCar();
     }
 
-    void TapedOnScreen()
+    void TappedOnScreen()
     {
         if (carNo == 0 || PlayerPrefs.GetInt("CarBought" + carNo, 0) == 1)
         {
@@ -139,13 +139,13 @@ public class CitySceneManager : MonoBehaviour
         }
     }
 
-    void ToggelSound()
+    void ToggleSound()
     {
         PlayerPrefs.SetInt("GameplaySound", 1 - PlayerPrefs.GetInt("GameplaySound", 1));
         ApplySound();
     }
 
-    void ToggelMusic()
+    void ToggleMusic()
     {
         PlayerPrefs.SetInt("GameplayMusic", 1 - PlayerPrefs.GetInt("GameplayMusic", 1));
         ApplySound();
